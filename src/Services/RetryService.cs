@@ -21,7 +21,7 @@ namespace Act.Web.Http.Services
         public static int WaitMultiplier { get; set; }
 
         private const string PolicyKey = "Status";
-        private readonly ContextualPolicy policy;
+        private readonly Policy policy;
         private int count;
 
         static RetryService()
