@@ -21,6 +21,7 @@ namespace Act.Web.Http.Services
         public static int WaitMultiplier { get; set; }
 
         private const string PolicyKey = "Status";
+        private const string MethodKey = "Method";
         private readonly Policy policy;
         private int count;
 
@@ -52,7 +53,7 @@ namespace Act.Web.Http.Services
                             object value;
                             var contextSet = context.TryGetValue(PolicyKey, out value);
                             object method;
-                            var methodSet = context.TryGetValue(PolicyKey, out method);
+                            var methodSet = context.TryGetValue(MethodKey, out method);
                             Trace.WriteLine(
                                 string.Format(
                                     "Tried {0} times to call {1}, and failed with code: {2}",
