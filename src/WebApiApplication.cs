@@ -39,6 +39,7 @@ namespace Act.Web.Http
 
             this.ConfigureContainer(container);
             container.RegisterWebApiControllers(application);
+            this.RegisterControllers(container, application);
             this.RegisterComponents(container, application);
             application.DependencyResolver = new SimpleInjectorWebApiDependencyResolver(container);
             bootstrap?.Invoke(container); // invoke injected bootstrap
