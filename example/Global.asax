@@ -1,0 +1,1 @@
+<%@ Application Inherits="Act.Web.Http.Example.Global" Language="C#" %>
