@@ -1,7 +1,8 @@
 /*
  * Renders a set of HTTP headers as one log-friendly line. Headers named in DisallowedHeaders are
- * dropped, as checked through ContainsDisallowedHeader.
+ * dropped in any letter case, as checked through ContainsDisallowedHeader.
  */
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http.Headers;
@@ -29,7 +30,7 @@ namespace Act.Web.Http.Extensions
 
         public static bool ContainsDisallowedHeader(string header)
         {
-            return DisallowedHeaders.Contains(header);
+            return DisallowedHeaders.Contains(header, StringComparer.OrdinalIgnoreCase);
         }
     }
 }

@@ -111,6 +111,7 @@ namespace Act.Web.Http.Tests.WebApi
             Assert.Equal(new[] { "GET", "/api/tokens/ann" }, sent.Tags);
             Assert.Equal(sent.Tags, received.Tags);
             Assert.Null(new HttpResponseMessage().GetLoggingContext().Tags);
+            Assert.True(HttpHeadersExtension.ContainsDisallowedHeader("cookie"));
         }
     }
 }
