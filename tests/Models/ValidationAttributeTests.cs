@@ -2,6 +2,7 @@
  * Jobs 3 and 4: the e-mail check with its options, and the collection size check with its
  * messages.
  */
+using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using Act.Web.Http.Models.Annotations;
 using Xunit;
@@ -34,6 +35,7 @@ namespace Act.Web.Http.Tests.Models
             Assert.True(atLeastTwo.IsValid(new[] { "a", "b" }));
             Assert.False(atLeastTwo.IsValid(new[] { "a" }));
             Assert.False(atLeastTwo.IsValid(null));
+            Assert.True(atLeastTwo.IsValid(new List<int> { 1, 2 }));
             Assert.True(oneToThree.IsValid(new[] { "a", "b", "c" }));
             Assert.False(oneToThree.IsValid(new[] { "a", "b", "c", "d" }));
             Assert.Equal("Tags must contain at least 2 item(s).", atLeastTwo.FormatErrorMessage("Tags"));

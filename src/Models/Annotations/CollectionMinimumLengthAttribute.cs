@@ -4,6 +4,7 @@
  */
 using System;
 using System.ComponentModel.DataAnnotations;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -46,8 +47,8 @@ namespace Act.Web.Http.Models.Annotations
 
         public override bool IsValid(object value)
         {
-            IEnumerable<object> collection = value as IEnumerable<object>;
-            // A null value, or one that isn't an IEnumerable<object>, fails. For min 1 and max 3,
+            IEnumerable<object> collection = (value as IEnumerable)?.Cast<object>();
+            // A null value, or one that isn't an IEnumerable, fails. For min 1 and max 3,
             // four items pass 4 >= 1 and then fail 4 <= 3.
             return (collection != null) && (collection.Count() >= this.MinLength) && (!this.MaxLength.HasValue ? true : collection.Count() <= this.MaxLength);
         }
