@@ -54,18 +54,22 @@ namespace Act.Web.Http.Services.Logging
 
             var logger = this.loggerFactory.GetLogger();
 
-            // Only Debug, Error and Fatal have their own log methods; Info, Warn and Off all fall
-            // through to Info.
+            // Info and any other level fall through to Info; Off traces are not logged.
             switch (level)
             {
                 case TraceLevel.Debug:
                     logger.Debug(data);
+                    break;
+                case TraceLevel.Warn:
+                    logger.Warn(data);
                     break;
                 case TraceLevel.Error:
                     logger.Error(data);
                     break;
                 case TraceLevel.Fatal:
                     logger.Fatal(data);
+                    break;
+                case TraceLevel.Off:
                     break;
                 default:
                     logger.Info(data);
