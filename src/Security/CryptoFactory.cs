@@ -12,8 +12,10 @@ namespace Act.Web.Http.Security
         public static string GenerateURLID(int stringSize)
         {
             byte[] bytes = new byte[stringSize];
-            RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider();
-            rng.GetNonZeroBytes(bytes);
+            using (RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider())
+            {
+                rng.GetNonZeroBytes(bytes);
+            }
             return JsonWebTokenParser.Base64UrlEncode(bytes);
         }
     }
