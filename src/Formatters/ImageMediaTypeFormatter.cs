@@ -37,7 +37,7 @@ namespace Act.Web.Http.Formatters
 
         public override bool CanWriteType(Type type)
         {
-            return type == typeof(ImageMedia);
+            return false;
         }
 
         public override async Task<object> ReadFromStreamAsync(Type type, Stream readStream, HttpContent content,
