@@ -17,10 +17,10 @@ namespace Act.Web.Http.Extensions
 
             input = input.Replace("\"", string.Empty);
             // Quotes are removed before this call so that a quoted name such as
-            // "\"docs/report.pdf\"" yields "report". The local time in the "u" pattern is then
+            // "\"docs/report.pdf\"" yields "report". The UTC time in the "u" pattern is then
             // appended after a hyphen.
             input = Path.GetFileNameWithoutExtension(input);
-            return $"{input}-{DateTime.Now.ToString("u")}";
+            return $"{input}-{DateTime.UtcNow.ToString("u")}";
         }
 
         public static string ToPascalCase(this string input)
@@ -50,7 +50,15 @@ namespace Act.Web.Http.Extensions
             if (string.IsNullOrEmpty(input) || string.IsNullOrWhiteSpace(input))
                 return null;
 
-            input = input.Trim().FromBase64();
+            // Text that isn't valid Base64 returns null, like a malformed pair.
+            try
+            {
+                input = input.Trim().FromBase64();
+            }
+            catch (FormatException)
+            {
+                return null;
+            }
             // Empty pieces are dropped, so "user:" and ":pass" each give one part and return null.
             // "a:b:c" gives three parts and also returns null.
             string[] parts = input.Split(new[] { delimeter }, StringSplitOptions.RemoveEmptyEntries);
