@@ -1,5 +1,5 @@
 /*
- * Jobs 18 and 19: the string helpers and reading a stream whole.
+ * The string helpers, and reading a stream whole.
  */
 using System;
 using System.IO;

@@ -1,6 +1,6 @@
 /*
- * Job 5: a date must be later than the named property, with AllowEqual and AllowNull, and the
- * other property must be a DateTime that holds a value.
+ * A date must be later than the named property, with AllowEqual and AllowNull, and the other
+ * property must be a DateTime that holds a value.
  */
 using System;
 using System.ComponentModel.DataAnnotations;

@@ -1,5 +1,5 @@
 /*
- * Job 8: an image drawn to a temporary file loads re-encoded, PNG by default; a missing file throws.
+ * An image drawn to a temporary file loads re-encoded, PNG by default; a missing file throws.
  */
 using System;
 using System.Drawing;

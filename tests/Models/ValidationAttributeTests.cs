@@ -1,6 +1,5 @@
 /*
- * Jobs 3 and 4: the e-mail check with its options, and the collection size check with its
- * messages.
+ * The e-mail check with its options, and the collection size check with its messages.
  */
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

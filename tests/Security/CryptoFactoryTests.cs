@@ -1,5 +1,5 @@
 /*
- * Job 15: a URL id is the base64url text of that many random non-zero bytes.
+ * A URL id is the base64url text of that many random non-zero bytes.
  */
 using System.Linq;
 using Act.Web.Http.Security;

@@ -1,5 +1,5 @@
 /*
- * Job 6: valid models come back in order; each invalid one is appended with its results, whatever
+ * Valid models come back in order; each invalid one is appended with its results, whatever
  * attribute it breaks.
  */
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 /*
- * Job 17: a request made by ClientFactory reaches an HttpListener on 127.0.0.1 with its method,
- * headers and body, and the listener's answer comes back.
+ * A request made by ClientFactory reaches an HttpListener on 127.0.0.1 with its method, headers
+ * and body, and the listener's answer comes back.
  */
 using System.IO;
 using System.Net;

@@ -1,6 +1,6 @@
 /*
- * Jobs 13 and 14: tokens signed with each algorithm read back, and a changed payload or an unknown
- * alg is refused unless verification is off.
+ * Tokens signed with each algorithm read back, and a changed payload or an unknown alg is refused
+ * unless verification is off.
  */
 using System.Text;
 using Act.Web.Http.Services;

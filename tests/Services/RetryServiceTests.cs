@@ -1,6 +1,6 @@
 /*
- * Job 16: a call that fails and then succeeds returns its value; one that keeps failing rethrows
- * its last exception after RetryCount retries, with one Trace summary of method and status.
+ * A call that fails and then succeeds returns its value; one that keeps failing rethrows its last
+ * exception after RetryCount retries, with one Trace summary of method and status.
  */
 using System;
 using System.Collections.Generic;

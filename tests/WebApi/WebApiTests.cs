@@ -1,5 +1,6 @@
 /*
- * Jobs 1, 2, 7, 9 and 10 through an in-memory server that TestApplication sets up with Init.
+ * The start, the validation filter, image and multipart uploads and the log-safe summaries,
+ * through an in-memory server that TestApplication sets up with Init.
  */
 using System.Collections.Generic;
 using System.Linq;

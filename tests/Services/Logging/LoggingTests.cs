@@ -1,6 +1,5 @@
 /*
- * Jobs 11 and 12: what LoggingTraceWriter and LogEntriesTraceListener hand to log4net, read from a
- * MemoryAppender.
+ * What LoggingTraceWriter and LogEntriesTraceListener hand to log4net, read from a MemoryAppender.
  */
 using System;
 using System.Diagnostics;
