@@ -23,8 +23,7 @@ namespace Act.Web.Http
 
         public virtual void Application_Start()
         {
-            var configuration = GlobalConfiguration.Configuration;
-            this.Init(configuration);
+            this.Init(GlobalConfiguration.Configuration);
             this.InitHelp();
         }
 

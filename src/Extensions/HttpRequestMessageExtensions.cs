@@ -70,23 +70,18 @@ namespace Act.Web.Http.Extensions
             Stream readStream = await content.ReadAsStreamAsync();
 
             object item = await result.Formatter.ReadFromStreamAsync(typeof(T), readStream, content, null);
-            T readContent = (T) item;
-
-            var multipartRequest = new MultipartRequest<T>(readContent, content);
-            return multipartRequest;
+            return new MultipartRequest<T>((T) item, content);
         }
 
         public static LoggingContext GetLoggingContext(this HttpRequestMessage message)
         {
-            LoggingContext context = new LoggingContext
+            return new LoggingContext
             {
                 Method = message.Method.Method,
                 RequestUri = message.RequestUri.AbsoluteUri,
                 Headers = message.Headers.SafeHeaderString(),
                 Tags = new List<string> { message.Method.Method, message.RequestUri.LocalPath },
             };
-
-            return context;
         }
     }
 }

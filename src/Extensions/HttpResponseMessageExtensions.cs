@@ -12,7 +12,7 @@ namespace Act.Web.Http.Extensions
     {
         public static LoggingContext GetLoggingContext(this HttpResponseMessage message)
         {
-            LoggingContext context = new LoggingContext
+            return new LoggingContext
             {
                 StatusCode = message.StatusCode.ToString(),
                 Headers = message.Headers.SafeHeaderString(),
@@ -24,8 +24,6 @@ namespace Act.Web.Http.Extensions
                         message.RequestMessage.RequestUri.LocalPath,
                     },
             };
-
-            return context;
         }
     }
 }

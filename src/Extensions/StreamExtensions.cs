@@ -31,8 +31,7 @@ namespace Act.Web.Http.Extensions
             // afterwards.
             using (StreamReader sr = new StreamReader(input))
             {
-                string content = sr.ReadToEnd();
-                return content;
+                return sr.ReadToEnd();
             }
         }
     }

@@ -34,15 +34,13 @@ namespace Act.Web.Http.Extensions
         public static string ToBase64(this string input)
         {
             var bytes = Encoding.UTF8.GetBytes(input ?? "");
-            string encoded = Convert.ToBase64String(bytes);
-            return encoded;
+            return Convert.ToBase64String(bytes);
         }
 
         public static string FromBase64(this string input)
         {
             var bytes = Convert.FromBase64String(input ?? "");
-            string decoded = Encoding.UTF8.GetString(bytes);
-            return decoded;
+            return Encoding.UTF8.GetString(bytes);
         }
 
         public static Tuple<string, string> GetBase64DecodedParts(this string input, string delimeter = ":")

@@ -64,9 +64,7 @@ namespace Act.Web.Http.Formatters
 
             using (Stream stream = await httpContent.ReadAsStreamAsync())
             {
-                var buffer = stream.ReadFully();
-                ImageMedia media = new ImageMedia(fileName, mimeMediaType, buffer);
-                return media;
+                return new ImageMedia(fileName, mimeMediaType, stream.ReadFully());
             }
         }
 

@@ -47,14 +47,12 @@ namespace Act.Web.Http.Models
                 image.Save(stream, format);
             }
 
-            ImageMedia media = new ImageMedia
+            return new ImageMedia
             {
                 FileName = Path.GetFileName(path),
                 MediaType = $"image/{format.ToString().ToLower()}",
                 Buffer = stream.ToArray()
             };
-
-            return media;
         }
     }
 }

@@ -74,9 +74,7 @@ namespace Act.Web.Http.Services
             // wrapped in AggregateException from Result.
             using (var client = this.GetClient(url, authorization, authType))
             {
-                var result = client.SendAsync(request).Result;
-
-                return result;
+                return client.SendAsync(request).Result;
             }
         }
     }

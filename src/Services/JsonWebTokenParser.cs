@@ -84,9 +84,7 @@ namespace Act.Web.Http.Services
         {
             var data = this.Decode(token, Encoding.UTF8.GetBytes(this.key), verify);
 
-            var response = JsonConvert.DeserializeObject<T>(data);
-
-            return response;
+            return JsonConvert.DeserializeObject<T>(data);
         }
 
         #endregion
@@ -211,9 +209,7 @@ namespace Act.Web.Http.Services
                 default: throw new Exception("Illegal base64url string!");
             }
 
-            var converted = Convert.FromBase64String(output);
-
-            return converted;
+            return Convert.FromBase64String(output);
         }
     }
 }
