@@ -14,8 +14,6 @@ using Newtonsoft.Json;
 
 namespace Act.Web.Http.Services
 {
-    using Act.Web.Http.Services;
-
     public class JsonWebTokenParser : IJsonWebTokenParser
     {
         /// <summary>
@@ -142,7 +140,7 @@ namespace Act.Web.Http.Services
 
                 if (!FixedTimeEquals(crypto, signature))
                 {
-                    throw new JWTSignatureVerificationException($"Invalid signature.");
+                    throw new JWTSignatureVerificationException("Invalid signature.");
                 }
             }
 
