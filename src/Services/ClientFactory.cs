@@ -31,10 +31,10 @@ namespace Act.Web.Http.Services
         /// Has the same text as RetryService's context key, so a value stored under
         /// PolicyLoggingStatusKey is what its failure message reports.
         /// </summary>
-        private const string POLICY_KEY = "Status";
+        private const string POLICY_STATUS = "Status";
         private const string POLICY_METHOD = "Method";
 
-        public string PolicyLoggingStatusKey => POLICY_KEY;
+        public string PolicyLoggingStatusKey => POLICY_STATUS;
 
         public string PolicyLoggingMethodKey => POLICY_METHOD;
 

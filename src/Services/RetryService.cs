@@ -20,7 +20,7 @@ namespace Act.Web.Http.Services
 
         public static int WaitMultiplier { get; set; }
 
-        private const string PolicyKey = "Status";
+        private const string StatusKey = "Status";
         private const string MethodKey = "Method";
         private readonly Policy policy;
         private int count;
@@ -50,8 +50,8 @@ namespace Act.Web.Http.Services
                             // summary fires only for the last retry; count is shared by every
                             // caller of this instance.
                             if (this.count != RetryCount) return;
-                            object value;
-                            var contextSet = context.TryGetValue(PolicyKey, out value);
+                            object status;
+                            var statusSet = context.TryGetValue(StatusKey, out status);
                             object method;
                             var methodSet = context.TryGetValue(MethodKey, out method);
                             Trace.WriteLine(
@@ -59,7 +59,7 @@ namespace Act.Web.Http.Services
                                     "Tried {0} times to call {1}, and failed with code: {2}",
                                     RetryCount,
                                     methodSet ? method : "",
-                                    contextSet ? value : ""));
+                                    statusSet ? status : ""));
                         });
         }
 
